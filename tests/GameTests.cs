@@ -9,6 +9,7 @@ using Xunit;
 public class GameTests
 {
     static readonly string[] items = { "RedCol", "BlueCol", "YellowCol" };
+    static readonly string[] spawned = items.Append("Obstacle").Append("Health").ToArray();
 
     public GameTests()
     {
@@ -244,15 +245,15 @@ public class GameTests
         Do("frames 10");
         Assert.Equal(new[] { 100f }, Floors);
         Do("frames 700");
-        Assert.Equal(92, Count(items.Append("Obstacle").Append("Health").ToArray()));
+        Assert.Equal(92, Count(spawned));
         Do("frames 30");
-        Assert.Equal(0, Count(items.Append("Obstacle").Append("Health").ToArray()));
+        Assert.Equal(0, Count(spawned));
     }
 
     [Fact]
     public void TheDestroyerRemovesWhatItTouchesAndNothingElse()
     {
-        foreach (var tag in items.Append("Obstacle").Append("Health"))
+        foreach (var tag in spawned)
         {
             int left = Count(tag);
             Do($"enter Destroyer {tag}");
