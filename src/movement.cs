@@ -266,7 +266,7 @@ public class movement : MonoBehaviour {
     }
         public void SpawnColl(int collectibleIndex)
     {
-        GameObject[] collectibles1 = collectibles;
+        GameObject[] collectibles1 = (GameObject[])collectibles.Clone();
         GameObject c = Instantiate(collectibles[collectibleIndex], new Vector3(Random.Range(-3.5f, 3.5f), 0.6f, collectibleIndex * 6.5f + transform.position.z + 20f + Random.Range(-2f, 2f)), Quaternion.identity);
         reshuffle(collectibles1);
         GameObject c1 = Instantiate(collectibles1[collectibleIndex], new Vector3(Random.Range(-3.5f, 3.5f), 4.4f, collectibleIndex * 6.5f + transform.position.z + 20f + Random.Range(-2f, 2f)), Quaternion.identity);      
@@ -276,7 +276,7 @@ public class movement : MonoBehaviour {
 
     public void SpawnObs(int ObsIndex)
     {
-        GameObject[] obstacles1 = obstacles;
+        GameObject[] obstacles1 = (GameObject[])obstacles.Clone();
         GameObject o = Instantiate(obstacles[ObsIndex], new Vector3(Random.Range(-3.5f, 3.5f), .6f, ObsIndex * 20f + transform.position.z + 20f + Random.Range(-2f,2f)), Quaternion.identity);
         reshuffle(obstacles1);
         GameObject o1 = Instantiate(obstacles1[ObsIndex], new Vector3(Random.Range(-3.5f, 3.5f), 4.4f, ObsIndex * 20f + transform.position.z + 20f + Random.Range(-2f, 2f)), Quaternion.identity);        
@@ -286,7 +286,7 @@ public class movement : MonoBehaviour {
 
     public void Healthpoints(int HealthIndex)
     {
-        GameObject[] healthpoints1 = healthpoints;
+        GameObject[] healthpoints1 = (GameObject[])healthpoints.Clone();
         GameObject h = Instantiate(healthpoints[HealthIndex], new Vector3(Random.Range(-3.5f, 3.5f), .6f, HealthIndex * 32.5f + transform.position.z + 20f + Random.Range(-2f, 2f)), Quaternion.identity);
         reshuffle(healthpoints1);
         GameObject h1 = Instantiate(healthpoints1[HealthIndex], new Vector3(Random.Range(-3.5f, 3.5f), 4.4f, HealthIndex * 32.5f + transform.position.z + 20f + Random.Range(-2f, 2f)), Quaternion.identity);
@@ -464,5 +464,9 @@ public class movement : MonoBehaviour {
     public void Pause()
     {
       pause=!pause;
+      if(!pause)
+      {
+          Unpause();
+      }
     }
 }

@@ -222,6 +222,8 @@ public class GameTests
         Assert.Equal(("PausePanel", 0f, "menu"), (Panels, Time.timeScale, Music));
         Do("click Unpause");
         Assert.Equal(("", 1f, "gameplay"), (Panels, Time.timeScale, Music));
+        Do("click Pause", "click Pause");
+        Assert.Equal(("", 1f, "gameplay"), (Panels, Time.timeScale, Music));
     }
 
     [Fact]
